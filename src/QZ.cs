@@ -9,6 +9,7 @@ using SSQ_TB.Properties;
 using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
+using System.Configuration;
 
 namespace SSQ_TB
 {
@@ -32,7 +33,7 @@ namespace SSQ_TB
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
                 //加载xml文档
-                doc.Load(@"http://203.0.113.10/my/plwcjq/qz.xml");
+                doc.Load(ConfigurationManager.AppSettings["qz"]);
                 //创建字符串读取器
                 StringReader stringReader = new StringReader(doc.OuterXml);
                 //创建默认的 XML 文本阅读器
@@ -43,7 +44,10 @@ namespace SSQ_TB
                 DataTable book = xmlSerializer.Deserialize(reader) as DataTable;
              
 
+                //Mono 的 DataGridView 按显示单元格自动列宽时绑定会越界，绑定时先关掉
+                result_dgv.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.None;
                 result_dgv.DataSource = book;
+                result_dgv.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.DisplayedCells;
 
                 MessageBox.Show("权重列表读取完成！");
                 
