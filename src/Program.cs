@@ -46,7 +46,7 @@ namespace SSQ_TB
                     Console.WriteLine(id);
                 }
             }
-            else if (args[0] == "haoma" && args.Length >= 4)
+            else if (args[0] == "haoma" && args.Length >= 4 && Array.IndexOf(new string[] { "TaoBao", "360", "CaiPiaoBao" }, args[3]) >= 0)
             {
                 //采集合买号码并存入TaoBaoNo
                 dynamic haoma;
