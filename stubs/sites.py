@@ -29,7 +29,7 @@ def taobao_lists(data, query, size, with_ids):
     ids = [i for i, l in data.get("TaoBao", {}).items() if l.get("issue") == query.get("issue")]
     if not with_ids:
         return '{"totalPage":%d,"rows":[]}' % -(-len(ids) // size) + PAD
-    page = pages(ids, size)[int(query.get("page", "1")) - 1] if ids else []
+    page = pages(ids, size)[int(query.get("page", "1")) - 1]
     return "".join('<a href="united_detail_szc.htm?united_id=%s">%s</a>\n' % (i, i) for i in page) + PAD
 
 
