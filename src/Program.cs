@@ -78,17 +78,16 @@ namespace SSQ_TB
                 {
                     haoma.InsertIntoTaoBaoNo(id);
                 }
-                List<object> stored = new List<object>();
+                HashSet<object> stored = new HashSet<object>();
                 SQLiteConnection connection = new SQLiteConnection("Data Source=" + args[1]);
                 connection.Open();
                 foreach (dynamic no in haoma.NoList)
                 {
                     //同一对象按倍数重复出现，只存一次
-                    if (stored.Contains(no))
+                    if (!stored.Add(no))
                     {
                         continue;
                     }
-                    stored.Add(no);
                     SQLiteCommand cmd = new SQLiteCommand("insert into [TaoBaoNo] ([united_id],[号码],[倍投数],[类型]) values (@united_id,@haoma,@bts,@leixing)", connection);
                     cmd.Parameters.AddWithValue("@united_id", no.UnitedId);
                     cmd.Parameters.AddWithValue("@haoma", no.haoma);
