@@ -123,6 +123,7 @@ namespace SSQ_TB
 
         public string MyProxy(string path, string leixing)
         {
+            OleDbConnection con = null;
 
             try
             {
@@ -131,7 +132,7 @@ namespace SSQ_TB
 
                 string selectsql = "select top 1 [HostName],[Port] from [Proxy] where [类型]=? order by[Time] asc";
 
-                OleDbConnection con = new OleDbConnection(sqlstr);
+                con = new OleDbConnection(sqlstr);
 
                 con.Open();
 
@@ -159,6 +160,11 @@ namespace SSQ_TB
             }
             catch
             {
+                if (con != null)
+                {
+                    con.Close();
+                    con.Dispose();
+                }
                 return " : ";
             }
             

@@ -180,7 +180,7 @@ namespace SSQ_TB
                 {
                     string p2 = "http://caipiao.taobao.com/lottery/order/united_order_detail_szc.htm?tb_united_id=";
                     string p3 = "查看选号方案";
-                    string p4 = data.Substring(m1.Index + unitedid.Length, 300).Split(p3.ToArray())[0];
+                    string p4 = data.Substring(m1.Index + unitedid.Length, 300).Split(new string[] { p3 }, StringSplitOptions.None)[0];
 
                     p4 = p4.Remove(p4.Length - 30, 30);
 
@@ -284,14 +284,15 @@ namespace SSQ_TB
                 string p4 = "倍";
 
                 Regex r4 = new Regex(p4);
-                Match m4 = r4.Match(data);
-                m4 = m4.NextMatch();
 
 
 
                 while (m1.Success)
                 {
                     string haoma = data.Substring(m1.Index + p1.Length - 8, 50);
+
+                    //每注的倍数是它后面的第一个“倍”
+                    Match m4 = r4.Match(data, m1.Index);
 
                     string texts = data.Substring(m4.Index + p4.Length - 6, 10).Trim();
 
@@ -340,6 +341,8 @@ namespace SSQ_TB
                 {
                     string haoma = data.Substring(m2.Index + p2.Length - 6, 50);
 
+                    Match m4 = r4.Match(data, m2.Index);
+
                     string texts = data.Substring(m4.Index + p4.Length - 6,10).Trim();
 
                     string slect1 = haoma.Substring(0, 3);
@@ -377,6 +380,8 @@ namespace SSQ_TB
                 while (m3.Success)
                 {
                     string haoma = data.Substring(m3.Index + p3.Length - 6, 50);
+
+                    Match m4 = r4.Match(data, m3.Index);
 
                     string texts = data.Substring(m4.Index + p4.Length - 6,10).Trim();
 

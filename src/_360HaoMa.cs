@@ -206,7 +206,7 @@ namespace SSQ_TB
 
                 while (m3.Success)
                 {
-                    string y1 = data.Substring(m3.Index + p3.Length - 3, 50);
+                    string y1 = data.Substring(m3.Index + p3.Length - 3);
 
                     string haoma = y1.Split('<')[0];
 

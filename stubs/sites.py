@@ -41,9 +41,8 @@ def taobao_listing(united_id):
 
 def taobao_detail(listing, page, size):
     bets = pages(listing["bets"], size)
-    rows = "".join("<li>%s %s</li>\n" % (number, kind) for number, kind in bets[page - 1])
-    return (' <span class="page-info">%d/%d</span>\n<p>倍投</p><p>%5d倍    </p>\n<ul>\n%s</ul>\n'
-            % (page, len(bets), listing["multiple"], rows) + PAD)
+    rows = "".join("<li>%s %s <span>%5d倍    </span></li>\n" % tuple(bet) for bet in bets[page - 1])
+    return ' <span class="page-info">%d/%d</span>\n<p>倍投</p>\n<ul>\n%s</ul>\n' % (page, len(bets), rows) + PAD
 
 
 def page_360(listing, page, size):
@@ -61,7 +60,7 @@ def page_360(listing, page, size):
 def page_cpbao(listing):
     ball = '<i class="gray_Ball">%s</i>'
     lines = "".join("|".join("".join(ball % d for d in f) for f in bet.split("|")) + "<br/>" for bet in listing["bets"])
-    return ('<ul><li class="li3">发起人</li><li class="li3">%d倍</li></ul>\n<div>投注信息：%s</div>\n'
+    return ('<ul><li class="li3">发起人</li><li class="li3">%s倍</li></ul>\n<div>投注信息：%s</div>\n'
             % (listing["multiple"], lines) + PAD)
 
 
@@ -95,8 +94,10 @@ class Handler(BaseHTTPRequestHandler):
         elif path == "/":
             body = lambda: proxy_list(data)
         elif path == "/lottery/ajax/get_united_list.htm":
+            listing = data.get("TaoBaoIssues", {}).get(query.get("issue"))
             body = lambda: taobao_lists(data, query, size, False)
         elif path == "/lottery/ajax/get_united_list_for_mysql.htm":
+            listing = data.get("TaoBaoIssues", {}).get(query.get("issue"))
             body = lambda: taobao_lists(data, query, size, True)
         elif path == "/lottery/order/united_detail_szc.htm":
             listing = data.get("TaoBao", {}).get(query.get("united_id"))

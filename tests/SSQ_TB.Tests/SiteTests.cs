@@ -85,21 +85,27 @@ namespace SSQ_TB.Tests
             united.GetUnitedId(2);
             united.GetUnitedId(1);
             Assert.Equal(new string[] { "TB2012001A0000000000000001", "TB2012001A0000000000000002", "TB2012001A0000000000000507" }, united.UnitedList);
+
+            // 列表页总是 507：重试几次后放弃，得 0 页、没有 ID
+            united.issue = "2012507";
+            Assert.Equal(0, united.HDHMZYS(united.leixing));
+            united.GetUnitedId(1);
+            Assert.Equal(3, united.UnitedList.Count);
         }
 
         [Fact]
-        public void TaoBaoListingGivesEachBetPerMultipleAnd507DropsTheProxy()
+        public void TaoBaoListingGivesEachBetItsOwnMultipleAnd507DropsTheProxy()
         {
             SSQHaoMa haoma = new SSQHaoMa();
             haoma.path = this.sites.Pool("TaoBao");
             haoma.issue = "2012001";
             haoma.InsertIntoTaoBaoNo("TB2012001A0000000000000001");
-            Assert.Equal(new string[] { "12345", "12345", "678", "678", "019", "019" }, haoma.NoList.Select(n => n.haoma));
+            Assert.Equal(new string[] { "12345", "12345", "678", "019", "019" }, haoma.NoList.Select(n => n.haoma));
             Assert.Equal(new string[] { "直选", "组三", "组六" }, haoma.NoList.Distinct().Select(n => n.leixing));
             Assert.Equal(new int[] { 1, 1, 2 }, haoma.NoList.Distinct().Select(n => n.page));
 
             haoma.InsertIntoTaoBaoNo("TB2012001A0000000000000507");
-            Assert.Equal(6, haoma.NoList.Count);
+            Assert.Equal(5, haoma.NoList.Count);
             Assert.Contains("(507)", Log(haoma.path, "TaoBao.log"));
             Assert.Equal(0, haoma.gproxy.SelectProxy(haoma.path, "TaoBao"));
         }
@@ -113,6 +119,10 @@ namespace SSQ_TB.Tests
             haoma.InsertIntoTaoBaoNo("36001");
             Assert.Equal(new string[] { "12345", "12345", "12345", "12345", "12345", "12345", "32345", "32345", "32345" }, haoma.NoList.Select(n => n.haoma));
             Assert.Equal(new string[] { "单式", "复式", "复式" }, haoma.NoList.Distinct().Select(n => n.leixing));
+
+            // 号码很长的复式也全部展开，倍数照样
+            haoma.InsertIntoTaoBaoNo("36002");
+            Assert.Equal(9 + 400 * 2, haoma.NoList.Count);
         }
 
         [Fact]
@@ -128,8 +138,10 @@ namespace SSQ_TB.Tests
             Assert.Equal(new string[] { "12345", "12345", "32345" }, haoma.NoList.Distinct().Select(n => n.haoma));
 
             haoma.InsertIntoTaoBaoNo("cp404");
+            haoma.InsertIntoTaoBaoNo("cp1002");
             Assert.Equal(15, haoma.NoList.Count);
             Assert.DoesNotContain("cp404", haoma.YiyongUnited);
+            Assert.DoesNotContain("cp1002", haoma.YiyongUnited);
             Assert.Contains("cp404", Log(haoma.path, "CaiPiaoBao.log"));
             Assert.Equal(1, haoma.gproxy.SelectProxy(haoma.path, "CaiPiaoBao"));
 
