@@ -38,8 +38,7 @@ namespace SSQ_TB
         public void InsertIntoTaoBaoNo(string Unitedid)
         {
             string data = "";
-            string urldetail = Unitedid;
-            urldetail = GetUnitedIdDetail(urldetail);
+            string urldetail = GetUnitedIdDetail(Unitedid);
 
 
             //以下为代码控制
@@ -126,11 +125,10 @@ namespace SSQ_TB
             }
 
         }
-        public string GetUnitedIdDetail(string united_id)
+        public string GetUnitedIdDetail(string unitedid)
         {
 
             string data = "";
-            string unitedid = united_id;
 
             string urldetail = "";
 
