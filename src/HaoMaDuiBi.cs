@@ -62,7 +62,7 @@ namespace SSQ_TB
                 string unitedid = "";
                 int sumtb = 0;
                 string types = "";
-                string Str = list1[a].ToString();
+                string Str = list1[a];
                 for(int b=0;b<yuandt.Rows.Count;b++)
                 {
                     string Str1 = yuandt.Rows[b]["号码"].ToString();
@@ -156,7 +156,7 @@ namespace SSQ_TB
             {
                 int wei3 = 0;
                 int wei4 = 0;
-                string Str = list1[a].ToString();
+                string Str = list1[a];
                 for (int b = 0; b < yuandt.Rows.Count; b++)
                 {
                     string Str1 = yuandt.Rows[b]["号码"].ToString();

@@ -251,7 +251,7 @@ namespace SSQ_TB
 
 
                                             No n = new No();
-                                            n.Issue = issue; ;
+                                            n.Issue = issue;
                                             n.haoma = n1[x1].ToString() + n2[x2].ToString() + n3[x3].ToString() + n4[x4].ToString() + n5[x5].ToString();
 
                                             n.UnitedId = urldetail;
